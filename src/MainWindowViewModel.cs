@@ -601,6 +601,8 @@ namespace Agilent.Aria.SQLServerInstallWrapper
 
             if (sqlServerInstanceRegistryKey != null)
             {
+                sqlServerInstanceRegistryKey.Close();
+
                 MessageBox.Show("The instance name you entered already exist.\n\nEnter new instance name.", "SQL Server 2019 Installation", MessageBoxButton.OK, MessageBoxImage.Exclamation);
 
                 return;
@@ -733,6 +735,8 @@ namespace Agilent.Aria.SQLServerInstallWrapper
 
             if (sqlInstanceRegistryKey != null)
             {
+                sqlInstanceRegistryKey.Close();
+
                 silentInstallResult = true;
             }
             else
@@ -772,9 +776,9 @@ namespace Agilent.Aria.SQLServerInstallWrapper
 
             Process[] processArrayScenarioEngine = Process.GetProcessesByName("ScenarioEngine");
 
-            // Waits until ScenarioEngine appears; if it never starts, this loop never ends and the
-            // progress dialog stays open.
-            while (processArrayScenarioEngine.Length == 0)
+            // Waits until ScenarioEngine appears, or until the installer has exited without
+            // starting it, so that the progress dialog closes either way.
+            while (processArrayScenarioEngine.Length == 0 && Process.GetProcessesByName("SQLEXPR_x64_ENU").Length > 0)
             {
                 // sleep for one second before checking again whether the scenario engine is launched
                 Thread.Sleep(1000);

@@ -7,7 +7,7 @@ namespace Agilent.Aria.SQLServerInstallWrapper
     using System.Windows.Data;
 
     /// <summary>
-    /// Represents the boolean to visibility convert.
+    /// Represents the boolean to visibility converter.
     /// </summary>
     public class BooleanToVisibilityConverter : IValueConverter
     {

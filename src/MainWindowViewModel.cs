@@ -362,8 +362,8 @@ namespace Agilent.Aria.SQLServerInstallWrapper
         /// <returns>extratedSqlServerExeFullName</returns>
         private string ExtractSqlServerEmbeddedResource()
         {
-            Assembly a = Assembly.GetExecutingAssembly();
-            string[] resourceNames = a.GetManifestResourceNames();
+            Assembly assembly = Assembly.GetExecutingAssembly();
+            string[] resourceNames = assembly.GetManifestResourceNames();
 
             // Returned unchanged when no resource ends in ".exe"; the caller then starts a file by
             // that name, fails, and reports the error. With several ".exe" resources, each is
@@ -401,7 +401,7 @@ namespace Agilent.Aria.SQLServerInstallWrapper
 
                     var outFile = fileInfo.OpenWrite();
 
-                    var inStream = a.GetManifestResourceStream(name);
+                    var inStream = assembly.GetManifestResourceStream(name);
 
                     // 4K buffer to stream from resource to file to avoid OutOfMemoryExceptions
                     // such as might be thrown if you used a File.WriteAllBytes for large files
@@ -579,11 +579,11 @@ namespace Agilent.Aria.SQLServerInstallWrapper
             }
 
             // second, check whether the instance name does not satisfy the format
-            Regex e = new Regex(INSTANCENAME_REGEXPRESSION);
+            Regex instanceNameRegex = new Regex(INSTANCENAME_REGEXPRESSION);
 
             // The name must start with a letter and then use only letters, digits, '_' or '-',
             // e.g. "AriaDatabase" passes and "1db" or "my db" fail.
-            bool isMatchInstanceName = e.IsMatch(this.InstanceName);
+            bool isMatchInstanceName = instanceNameRegex.IsMatch(this.InstanceName);
 
             if (!isMatchInstanceName)
             {
@@ -618,11 +618,11 @@ namespace Agilent.Aria.SQLServerInstallWrapper
             }
 
             // finally, check whether the password and confirmed password meet strong password requirements
-            Regex d = new Regex(PASSWORD_REGEXPRESSION);
+            Regex passwordRegex = new Regex(PASSWORD_REGEXPRESSION);
 
             // The matching pair is then checked: at least 8 characters with an uppercase letter, a
             // lowercase letter and a digit, e.g. "Passw0rd" passes and "password1" fails.
-            bool isMatchPassword = d.IsMatch(this.ConfirmPasswordText);
+            bool isMatchPassword = passwordRegex.IsMatch(this.ConfirmPasswordText);
 
             if (!isMatchPassword)
             {
@@ -839,8 +839,8 @@ namespace Agilent.Aria.SQLServerInstallWrapper
             // set the SQL server system administrator account - we only add builtin administrators account here
             string sqlSystemAdminAccount = string.Concat("\"", "BUILTIN\\administrators", "\"");
 
-            // set the help DB service account to NT AUTHORITY\Network Service
-            string helpDBServiceAccount = string.Concat("\"", "NT AUTHORITY\\Network Service", "\"");
+            // set the SQL Server Agent service account to NT AUTHORITY\Network Service
+            string sqlAgentServiceAccount = string.Concat("\"", "NT AUTHORITY\\Network Service", "\"");
 
             // escape quotes and trailing backslashes so the password stays a single argument
             string escapedPassword = Regex.Replace(this.ConfirmPasswordText ?? string.Empty, @"(\\*)""", @"$1$1\""");
@@ -867,7 +867,7 @@ namespace Agilent.Aria.SQLServerInstallWrapper
 
             // The instance name is quoted here without escaping, which the instance-name regex
             // allows because it admits only letters, digits, '_' and '-'.
-            processStartInfo.Arguments = string.Format("/Q /SUPPRESSPRIVACYSTATEMENTNOTICE /ACTION=Install /FEATURES=SQLEngine /INSTANCENAME=\"{0}\" /SECURITYMODE=SQL /SAPWD={1} /TCPENABLED=1 /NPENABLED=1 /IACCEPTSQLSERVERLICENSETERMS /SkipRules=RebootRequiredCheck /SQLSVCACCOUNT={2} /SQLSYSADMINACCOUNTS={3} /AGTSVCACCOUNT={4}", this.InstanceName, sqlInstancePassword, sqlServiceAccount, sqlSystemAdminAccount, helpDBServiceAccount);
+            processStartInfo.Arguments = string.Format("/Q /SUPPRESSPRIVACYSTATEMENTNOTICE /ACTION=Install /FEATURES=SQLEngine /INSTANCENAME=\"{0}\" /SECURITYMODE=SQL /SAPWD={1} /TCPENABLED=1 /NPENABLED=1 /IACCEPTSQLSERVERLICENSETERMS /SkipRules=RebootRequiredCheck /SQLSVCACCOUNT={2} /SQLSYSADMINACCOUNTS={3} /AGTSVCACCOUNT={4}", this.InstanceName, sqlInstancePassword, sqlServiceAccount, sqlSystemAdminAccount, sqlAgentServiceAccount);
 
             // runas needs UseShellExecute true; with shell execute the window is hidden through
             // WindowStyle, and CreateNoWindow has no effect.

@@ -408,7 +408,7 @@ namespace Agilent.Aria.SQLServerInstallWrapper
                     byte[] buf = new byte[4096];
                     int bytesInStream;
                     // Copies in 4096-byte chunks until Read returns 0.
-                    while ((bytesInStream = inStream.Read(buf, 0, 0x1000)) > 0)
+                    while ((bytesInStream = inStream.Read(buf, 0, buf.Length)) > 0)
                     {
                         outFile.Write(buf, 0, bytesInStream);
                     }
@@ -889,7 +889,7 @@ namespace Agilent.Aria.SQLServerInstallWrapper
             }
             catch (Exception ex)
             {
-                MessageBox.Show(ex.Message.ToString(), "Error", MessageBoxButton.OK, MessageBoxImage.Error);
+                MessageBox.Show(ex.Message, "Error", MessageBoxButton.OK, MessageBoxImage.Error);
             }
             finally
             {

@@ -49,7 +49,7 @@ namespace Agilent.Aria.SQLServerInstallWrapper
         private bool m_isInstalledPageOpen;
 
         /// <summary>
-        /// m_IsInstallationSuccessful
+        /// m_isInstallationSuccessful
         /// </summary>
         private bool m_isInstallationSuccessful;
 
@@ -104,12 +104,12 @@ namespace Agilent.Aria.SQLServerInstallWrapper
         private RelayCommand m_openInstallingPageCommand;
 
         /// <summary>
-        /// m_BackgroundWorker
+        /// m_bgWorker
         /// </summary>
         private BackgroundWorker m_bgWorker;
 
         /// <summary>
-        /// m_ProgressDialog
+        /// m_prgDialog
         /// </summary>
         ProgressDialog m_prgDialog;
 
@@ -357,9 +357,9 @@ namespace Agilent.Aria.SQLServerInstallWrapper
         }
 
         /// <summary>
-        /// ExtractSqlServerEmbeddedResources
+        /// ExtractSqlServerEmbeddedResource
         /// </summary>
-        /// <returns>extratedSqlServerExeFullName</returns>
+        /// <returns>extractedSqlServerExeFullName</returns>
         private string ExtractSqlServerEmbeddedResource()
         {
             Assembly assembly = Assembly.GetExecutingAssembly();
@@ -368,7 +368,7 @@ namespace Agilent.Aria.SQLServerInstallWrapper
             // Returned unchanged when no resource ends in ".exe"; the caller then starts a file by
             // that name, fails, and reports the error. With several ".exe" resources, each is
             // written out and only the last path is returned.
-            string extratedSqlServerExeFullName = "dummy";
+            string extractedSqlServerExeFullName = "dummy";
 
             foreach (string name in resourceNames)
             {
@@ -382,9 +382,9 @@ namespace Agilent.Aria.SQLServerInstallWrapper
 
                     string pathToTempExeLocation = Path.GetTempPath();
 
-                    extratedSqlServerExeFullName = Path.Combine(pathToTempExeLocation, sqlServerExeName);
+                    extractedSqlServerExeFullName = Path.Combine(pathToTempExeLocation, sqlServerExeName);
 
-                    FileInfo fileInfo = new FileInfo(extratedSqlServerExeFullName);
+                    FileInfo fileInfo = new FileInfo(extractedSqlServerExeFullName);
 
                     // A stale copy from an earlier run is removed first; if the delete fails,
                     // OpenWrite still overwrites from the start but keeps any longer old tail.
@@ -419,7 +419,7 @@ namespace Agilent.Aria.SQLServerInstallWrapper
                 }
             }
 
-            return extratedSqlServerExeFullName;
+            return extractedSqlServerExeFullName;
         }
 
         /// <summary>

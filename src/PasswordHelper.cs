@@ -4,7 +4,7 @@ using System.Windows.Controls;
 namespace Agilent.Aria.SQLServerInstallWrapper
 {
     /// <summary>
-    /// Represents the help pasword.
+    /// Represents the password helper.
     /// </summary>
     public static class PasswordHelper
     {

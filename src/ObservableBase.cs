@@ -37,12 +37,12 @@ namespace Agilent.Aria.SQLServerInstallWrapper
         /// RaisePropertyChanged.
         /// </summary>
         /// <typeparam name="T">T.</typeparam>
-        /// <param name="propertyExpresssion">propertyExpresssion.</param>
-		protected void RaisePropertyChanged<T>(Expression<Func<T>> propertyExpresssion)
+        /// <param name="propertyExpression">propertyExpression.</param>
+		protected void RaisePropertyChanged<T>(Expression<Func<T>> propertyExpression)
 		{
 			// Takes a lambda like () => this.Name so a renamed property is caught by the compiler,
 			// not left as a stale string.
-			string propertyName = PropertySupport.ExtractPropertyName(propertyExpresssion);
+			string propertyName = PropertySupport.ExtractPropertyName(propertyExpression);
 			this.RaisePropertyChanged(propertyName);
 		}
 
